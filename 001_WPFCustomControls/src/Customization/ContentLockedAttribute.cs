@@ -1,0 +1,11 @@
+using System;
+
+namespace WPFCustomControls.Customization
+{
+    /// <summary>
+    /// Marker attribute with no members.
+    /// </summary>
+    class ContentLockedAttribute : Attribute
+    {
+    }
+}

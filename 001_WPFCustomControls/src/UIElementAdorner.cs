@@ -1,0 +1,84 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Media;
+
+namespace WPFCustomControls
+{
+	/// <summary>
+	/// Shows AdornerElement over the adorned target, shifted by Location.
+	/// </summary>
+	public class UIElementAdorner : Adorner
+    {
+		public static readonly DependencyProperty AdornerElementProperty = DependencyProperty.Register("AdornerElement", typeof(UIElement), typeof(UIElementAdorner));
+
+		public UIElementAdorner(UIElement target) : base(target)
+		{
+		}
+
+        public UIElementAdorner(UIElement target, UIElement display) : base(target)
+		{
+			AdornerElement = display;
+		}
+
+
+        public UIElement AdornerElement
+		{
+			get
+			{
+				return (UIElement)GetValue(AdornerElementProperty);
+			}
+			set
+			{
+				SetValue(AdornerElementProperty, value);
+			}
+		}
+
+		public Point Location
+		{
+			get;
+			set;
+		}
+
+		protected override Visual GetVisualChild(int index)
+		{
+			return AdornerElement;
+		}
+
+		protected override int VisualChildrenCount
+		{
+			get
+			{
+				return 1;
+			}
+		}
+
+		protected override Size MeasureOverride(Size constraint)
+		{
+			if (AdornerElement != null)
+				AdornerElement.Measure(constraint);
+			return base.MeasureOverride(constraint);
+		}
+
+		protected override Size ArrangeOverride(Size finalSize)
+		{
+			// The element keeps its own desired size at the origin; the offset comes from
+			// GetDesiredTransform instead.
+			if (AdornerElement != null)
+				AdornerElement.Arrange(new Rect(0, 0, AdornerElement.DesiredSize.Width, AdornerElement.DesiredSize.Height));
+			return base.ArrangeOverride(finalSize);
+		}
+
+		/// <summary>
+		/// The translation follows the base transform, so a Location of (10, 5) moves the overlay
+		/// 10 right and 5 down.
+		/// </summary>
+		public override GeneralTransform GetDesiredTransform(GeneralTransform transform)
+		{
+			return new GeneralTransformGroup()
+			{
+				Children = { base.GetDesiredTransform(transform), new TranslateTransform(Location.X, Location.Y) }
+			};
+		}
+    }
+}
