@@ -104,7 +104,7 @@ namespace WPFCustomControls
                 return;
             }
 
-            if (maxEvent.EventType == MaxHostEventType.maxHostPeriphChange)
+            if (maxEvent.EventType == MaxHostEventArgs.MaxHostEventType.ActionItemButtonRefresh)
             {
                 Synchronize(item);
             }

@@ -12,7 +12,15 @@ namespace WPFCustomControls
 
         public enum MaxHostEventType
         {
-            ActionItemButtonRefresh
+            ActionItemButtonRefresh,
+            /// <summary>
+            /// Raised by the host when a combo box of the ribbon opens.
+            /// </summary>
+            ComboOpened,
+            /// <summary>
+            /// Raised by the host when items should read their property callbacks again.
+            /// </summary>
+            GET_PROPERTY
         }
         #endregion
 
@@ -44,6 +52,22 @@ namespace WPFCustomControls
             {
                 this.mEventType = value;
             }
+        }
+        #endregion
+
+        #region Property callbacks
+        /// <summary>
+        /// The answer of a property callback script to a GET_PROPERTY event; null for any other
+        /// event, for an empty callback, or when the script gives no answer.
+        /// </summary>
+        internal static string QueryPropertyCallback(HostEventArgs e, string callback)
+        {
+            MaxHostEventArgs maxEvent = e as MaxHostEventArgs;
+            if (maxEvent == null || maxEvent.EventType != MaxHostEventType.GET_PROPERTY || string.IsNullOrEmpty(callback))
+            {
+                return null;
+            }
+            return ManagedServices.MaxscriptSDK.ExecuteStringMaxscriptQuery(callback);
         }
         #endregion
     }

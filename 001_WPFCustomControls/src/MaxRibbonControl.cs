@@ -654,7 +654,11 @@ namespace WPFCustomControls
             string[] xamlFiles = System.IO.Directory.GetFiles(ExtensionsFolderPath, "*"+XamlExtension, System.IO.SearchOption.AllDirectories);
             foreach (string path in xamlFiles)
             {
-                WPFCustomControls.Customization.RibbonSerializationWriter.ConvertToRelativeUri(new Uri(path));
+                Uri relativeUri = WPFCustomControls.Customization.RibbonSerializationWriter.ConvertToRelativeUri(new Uri(path));
+                if (!ProcessedExtensionList.Contains(relativeUri))
+                {
+                    ProcessedExtensionList.Add(relativeUri);
+                }
                 ProcessXamlExtensionFile(path);
             }
         }

@@ -62,7 +62,7 @@ namespace WPFCustomControls
 
             // With a null or empty callback no script runs and the label keeps whatever Text it
             // already has.
-            if (maxEAs.EventType == MaxHostHelper.MaxHostEvent.GET_PROPERTY && !string.IsNullOrEmpty(TextMaxscriptCallback))
+            if (maxEAs.EventType == MaxHostEventArgs.MaxHostEventType.GET_PROPERTY && !string.IsNullOrEmpty(TextMaxscriptCallback))
             {
                 //Get from maxscript
                 string newText = MaxscriptSDK.ExecuteStringMaxscriptQuery(TextMaxscriptCallback);

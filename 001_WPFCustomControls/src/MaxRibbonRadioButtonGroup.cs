@@ -90,7 +90,7 @@ namespace WPFCustomControls
 
             // if we're opening the combo and we're synchronized with the current 3ds Max selection then
             // refresh the Current property to match whatever the callback indicates the selected value is
-            if (maxArgs.EventType == HostEventType.ComboOpened && this.IsSynchronizedWithCurrentItem
+            if (maxArgs.EventType == MaxHostEventArgs.MaxHostEventType.ComboOpened && this.IsSynchronizedWithCurrentItem
                  && this.MaxscriptIndexCallback != null)
             {
                 // The query is rerun on every combo open, so the selection tracks the current

@@ -94,7 +94,7 @@ namespace WPFCustomControls
             {
                 return;
             }
-            if ( maxEvent.EventType == MaxHostEventType.maxHostPeriphChange && IsSynchronizedWithCurrentItem )
+            if ( maxEvent.EventType == MaxHostEventArgs.MaxHostEventType.ActionItemButtonRefresh && IsSynchronizedWithCurrentItem )
             {
                 if ( null != MaxscriptIndexCallback )
                 {

@@ -199,7 +199,7 @@ namespace WPFCustomControls
             // Other event arguments and event types are ignored.
             MaxHostEventArgs arg = e as MaxHostEventArgs;
             if (arg == null) return;
-            if (arg.EventType == MaxHostEventType.Refresh)
+            if (arg.EventType == MaxHostEventArgs.MaxHostEventType.ActionItemButtonRefresh)
             {
                 ExecuteValueRefreshed();
             }

@@ -470,7 +470,7 @@ namespace WPFCustomControls
             {
                 return;
             }
-            if (maxEvent.EventType == MaxHostEventType.maxHostPeriphChange)
+            if (maxEvent.EventType == MaxHostEventArgs.MaxHostEventType.ActionItemButtonRefresh)
             {
                 AdjustPrecision();
             }

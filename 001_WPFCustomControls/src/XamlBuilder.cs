@@ -5,7 +5,6 @@ using System.Windows.Markup;
 using System.Windows;
 
 using ManagedServices;
-using WPFCustomControls.Properties;
 
 namespace WPFCustomControls
 {
