@@ -1,5 +1,5 @@
 using WPFCustomControls.ContextQueries;
-using WPFCustomControls.Customization.ViewModel.PropertyRow;
+using static WPFCustomControls.Customization.ViewModel.PropertyRow;
 using System;
 using System.Collections.Generic;
 using System.Linq;
