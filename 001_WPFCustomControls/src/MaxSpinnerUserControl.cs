@@ -20,6 +20,9 @@ namespace WPFCustomControls
         }
         protected void OnIsShowingEditBoxChanged(EventArgs args)
         {
+            // Without the edit box only the spinner is left, in its own auto-sized column.
+            this.mTextBoxBorder.Visibility = this.IsShowingEditBox ? Visibility.Visible : Visibility.Collapsed;
+            this.mTextBoxColumnDefinition.Width = this.IsShowingEditBox ? new GridLength(1, GridUnitType.Star) : GridLength.Auto;
             DelegateCaller.Call(mIsShowingEditBoxChanged, this, args);
         }
 
@@ -142,6 +145,12 @@ namespace WPFCustomControls
             {
                 this.ApplyText();
                 this.mTextBox.SelectAll();
+                // The committed value has reached the item through the spinner's binding.
+                MaxWpfRibbonSpinner item = this.DataContext as MaxWpfRibbonSpinner;
+                if (null != item)
+                {
+                    item.RunEditEnter(item.Value);
+                }
             }
             else if (Key.Up == e.Key)
             {
