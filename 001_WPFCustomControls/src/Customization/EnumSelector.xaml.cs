@@ -40,7 +40,8 @@ namespace WPFCustomControls.Customization
 
     private static DependencyProperty ItemsProperty = DependencyProperty.Register("Items", 
                                                                                   typeof(ReadOnlyCollection<string>), 
-                                                                                  typeof(EnumSelector));
+                                                                                  typeof(EnumSelector),
+                                                                                  new FrameworkPropertyMetadata(null, OnItemsChanged));
     public static void OnItemsChanged(object sender, DependencyPropertyChangedEventArgs args)
     {
       ((EnumSelector)sender).OnItemsChanged(args);

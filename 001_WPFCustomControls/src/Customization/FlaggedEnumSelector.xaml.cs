@@ -33,7 +33,7 @@ namespace WPFCustomControls.Customization {
     /// </summary>
     public static readonly DependencyProperty ItemsProperty =
       DependencyProperty.Register("Items", typeof(ReadOnlyCollection<EnumSelectionEntry>),
-          typeof(FlaggedEnumSelector));
+          typeof(FlaggedEnumSelector), new FrameworkPropertyMetadata(null, OnItemsChanged));
 
     public static readonly DependencyProperty ComboTitleProperty =
       DependencyProperty.Register("ComboTitle", typeof(string),
