@@ -10,7 +10,7 @@ namespace WPFCustomControls
 	/// </summary>
 	public class UIElementAdorner : Adorner
     {
-		public static readonly DependencyProperty AdornerElementProperty = DependencyProperty.Register("AdornerElement", typeof(UIElement), typeof(UIElementAdorner));
+		public static readonly DependencyProperty AdornerElementProperty = DependencyProperty.Register("AdornerElement", typeof(UIElement), typeof(UIElementAdorner), new PropertyMetadata(null, OnAdornerElementChanged));
 
 		public UIElementAdorner(UIElement target) : base(target)
 		{
@@ -31,6 +31,24 @@ namespace WPFCustomControls
 			set
 			{
 				SetValue(AdornerElementProperty, value);
+			}
+		}
+
+		/// <summary>
+		/// The shown element is this adorner's visual child, so it is measured and drawn with it.
+		/// </summary>
+		private static void OnAdornerElementChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+		{
+			UIElementAdorner adorner = (UIElementAdorner)sender;
+			if (e.OldValue != null)
+				adorner.RemoveVisualChild((Visual)e.OldValue);
+			if (e.NewValue != null)
+			{
+				// An element that an earlier adorner showed, like a reused marker, moves to this one.
+				UIElementAdorner previous = VisualTreeHelper.GetParent((Visual)e.NewValue) as UIElementAdorner;
+				if (previous != null)
+					previous.RemoveVisualChild((Visual)e.NewValue);
+				adorner.AddVisualChild((Visual)e.NewValue);
 			}
 		}
 

@@ -402,7 +402,7 @@ namespace WPFCustomControls.Customization.ViewModel
         /// Maps a node to the list that holds its children in the ribbon. For a RibbonPanel this is
         /// the list in its Source, not the panel. Returns null when no list is found.
         /// </summary>
-        private static IList GetChildList(ViewModelNode parentNode)
+        internal static IList GetChildList(ViewModelNode parentNode)
         {
             if (parentNode.SourceItem is RibbonRowPanel)
             {
