@@ -5,6 +5,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
@@ -184,7 +185,7 @@ namespace Autodesk.Windows
                 handler(this, e);
             }
 
-            foreach (RibbonTab tab in new Collection<RibbonTab>(Tabs))
+            foreach (RibbonTab tab in Tabs.ToList())
             {
                 if (e.StopsHere)
                 {

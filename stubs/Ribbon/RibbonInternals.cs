@@ -4,6 +4,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Markup;
 using Autodesk.Windows;
 
 namespace Autodesk.Internal.Windows
@@ -65,6 +66,7 @@ namespace Autodesk.Internal.Windows
     /// <summary>
     /// A window that shows the panels it is given, by title.
     /// </summary>
+    [ContentProperty("Panels")]
     public class RibbonPanelFrame : Window
     {
         public RibbonPanelFrame()
