@@ -114,7 +114,8 @@ namespace ManagedServices
         }
 
         /// <summary>
-        /// The icon file of an action at a size, e.g. "Edit_Copy_16.png".
+        /// The icon file of an action at a size: its name with underscores for spaces, then the
+        /// size, e.g. "Copy_16.png" for the action Copy.
         /// </summary>
         public static string GetActionIconFilename(MaxActionItem action, int size)
         {

@@ -1,10 +1,11 @@
 // Stand-in for the host application's folders. Every folder is one folder on this machine: the
 // one the environment variable RIBBON_HOST_FOLDER names, or else HostFiles beside the running
 // program. The ribbon's files (ExtraResources.xaml, ToolTips.xaml, Extensions/, the saved
-// configuration, icons) are ordinary files there.
+// configuration, icons) are ordinary files there. The save dialog is the framework's.
 using System;
 using System.Globalization;
 using System.IO;
+using Microsoft.Win32;
 
 namespace ManagedServices
 {
@@ -67,11 +68,19 @@ namespace ManagedServices
         }
 
         /// <summary>
-        /// The host's save dialog, which the stand-in does not have: it answers cancelled.
+        /// Asks for a file to save to. True when one was chosen: fullName and initialDirectory
+        /// then hold its full name and its folder.
         /// </summary>
         public static bool DoMaxSaveAsDialog(IntPtr owner, string title, ref string fullName, ref string initialDirectory, FileDialogFilterList filter)
         {
-            return false;
+            SaveFileDialog dialog = new SaveFileDialog() { Title = title, FileName = fullName, InitialDirectory = initialDirectory, Filter = filter.Filter };
+            if (dialog.ShowDialog() != true)
+            {
+                return false;
+            }
+            fullName = dialog.FileName;
+            initialDirectory = Path.GetDirectoryName(dialog.FileName);
+            return true;
         }
     }
 

@@ -1,5 +1,5 @@
-// Stand-in for the host application's renderers: the list of production renderers (empty, as the
-// host hands none here) and the one in use.
+// Stand-in for the host application's renderers: the list of production renderers, which the host
+// fills, and the one in use.
 using System;
 using System.Collections.Generic;
 
@@ -26,6 +26,14 @@ namespace ManagedServices.Renderers
         private static Renderer sProductionRenderer;
 
         public static event EventHandler<EventArgs> ProductionRendererChanged;
+
+        /// <summary>
+        /// The host's side: adds a production renderer to the list.
+        /// </summary>
+        public static void AddProductionRenderer(Renderer renderer)
+        {
+            sProductionRenderers.Add(renderer);
+        }
 
         public static IEnumerable<Renderer> GetProductionRenderers()
         {

@@ -16,7 +16,7 @@ namespace Autodesk.Windows
         private static readonly ToolTipSettings sToolTipSettings = new ToolTipSettings();
 
         /// <summary>
-        /// The ribbon the host shows; the host sets it before the ribbon is shown.
+        /// The ribbon the host shows: the ribbon made last, unless the host sets another.
         /// </summary>
         public static RibbonControl Ribbon { get; set; }
 

@@ -92,6 +92,7 @@ namespace Autodesk.Windows
                 foreach (RibbonPanel panel in e.NewItems)
                 {
                     panel.Tab = this;
+                    panel.InitializeOnJoining();
                 }
             }
         }
@@ -131,6 +132,10 @@ namespace Autodesk.Windows
                     return;
                 }
                 mSource = value;
+                if (mSource != null)
+                {
+                    mSource.InitializeOnJoining();
+                }
                 NotifyPropertyChanged("Source");
             }
         }
@@ -288,6 +293,7 @@ namespace Autodesk.Windows
         public RibbonPanelSource()
         {
             Items = new ObservableCollection<RibbonItem>();
+            Items.CollectionChanged += InitializeJoiningItems;
         }
 
         public ObservableCollection<RibbonItem> Items { get; private set; }
@@ -324,6 +330,7 @@ namespace Autodesk.Windows
         public RibbonRowPanel()
         {
             Items = new ObservableCollection<RibbonItem>();
+            Items.CollectionChanged += InitializeJoiningItems;
         }
 
         public ObservableCollection<RibbonItem> Items { get; private set; }
@@ -387,7 +394,7 @@ namespace Autodesk.Windows
     }
 
     /// <summary>
-    /// The element that would show a panel; the stand-in ribbon draws none.
+    /// The element that would show a panel; the stand-in ribbon shows panels without it.
     /// </summary>
     public class RibbonPanelControl : Control
     {

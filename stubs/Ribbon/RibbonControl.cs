@@ -1,6 +1,7 @@
 // Stand-in for the ribbon library the host application hands the library: the ribbon itself. It
 // is a WPF Control that holds its tabs and hands host events raised on it to every item it holds.
-// It has no template, so nothing is drawn; right-clicking it opens its context menu.
+// Its look (Themes/Generic.xaml) shows its tabs, the active tab's panels and their items; a click
+// on an item's button runs the item's command. Right-clicking it opens its context menu.
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -8,8 +9,11 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
 using Autodesk.Internal.Windows;
+
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
 
 namespace Autodesk.Windows
 {
@@ -51,14 +55,21 @@ namespace Autodesk.Windows
 
         static RibbonControl()
         {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(RibbonControl), new FrameworkPropertyMetadata(typeof(RibbonControl)));
             EventManager.RegisterClassHandler(typeof(RibbonControl), HostEventEvent, new RoutedEventHandler(HandleHostEventRaised));
+            EventManager.RegisterClassHandler(typeof(RibbonControl), ButtonBase.ClickEvent, new RoutedEventHandler(HandleItemClicked));
         }
 
+        /// <summary>
+        /// A new ribbon is the current one at once: items read together with it use it before the
+        /// host gets it back.
+        /// </summary>
         public RibbonControl()
         {
             Tabs = new ObservableCollection<RibbonTab>();
             Tabs.CollectionChanged += HandleTabsChanged;
             IsMainRibbon = true;
+            ComponentManager.Ribbon = this;
         }
 
         #region Events
@@ -195,6 +206,28 @@ namespace Autodesk.Windows
             }
         }
 
+        /// <summary>
+        /// A click on the button that shows a command item runs the item's command with the item,
+        /// when the command allows it, and reports the click to the global command handler.
+        /// </summary>
+        private static void HandleItemClicked(object sender, RoutedEventArgs e)
+        {
+            // Buttons inside other items' views (a spinner's arrows) show no command item.
+            RibbonCommandItem item = ((FrameworkElement)e.OriginalSource).DataContext as RibbonCommandItem;
+            if (item == null)
+            {
+                return;
+            }
+            if (item.CommandHandler != null && item.CommandHandler.CanExecute(item))
+            {
+                item.CommandHandler.Execute(item);
+            }
+            if (ComponentManager.CommandHandler != null)
+            {
+                ComponentManager.CommandHandler.Execute(item);
+            }
+        }
+
         private void HandleTabsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (e.OldItems != null)
@@ -209,6 +242,7 @@ namespace Autodesk.Windows
                 foreach (RibbonTab tab in e.NewItems)
                 {
                     tab.RibbonControl = this;
+                    tab.InitializeOnJoining();
                     if (tab.IsActive)
                     {
                         ActiveTab = tab;

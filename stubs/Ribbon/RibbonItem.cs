@@ -1,8 +1,10 @@
 // Stand-in for the ribbon library the host application hands the library: the base of every
 // ribbon item. Items are plain classes: they notify property changes, carry a UID, copy and
-// clone themselves, and hand host events on to the items they hold. Nothing is drawn.
+// clone themselves, and hand host events on to the items they hold. The ribbon's templates
+// (Themes/Generic.xaml) show them.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Media;
@@ -44,6 +46,9 @@ namespace Autodesk.Windows
         /// </summary>
         private readonly Dictionary<string, object> mValues = new Dictionary<string, object>();
 
+        private bool mIsInitializing;
+        private bool mIsInitialized;
+
         #region Events
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -54,7 +59,8 @@ namespace Autodesk.Windows
         public event EventHandler<HostEventArgs> HostEvent;
 
         /// <summary>
-        /// Raised by EndInit, which the XAML reader calls once the item is read.
+        /// Raised once, by EndInit: the XAML reader calls it once the item is read, and a
+        /// container calls it when the item joins it without having been initialized.
         /// </summary>
         public event EventHandler Initialized;
 
@@ -258,10 +264,17 @@ namespace Autodesk.Windows
 
         public void BeginInit()
         {
+            mIsInitializing = true;
         }
 
         public void EndInit()
         {
+            mIsInitializing = false;
+            if (mIsInitialized)
+            {
+                return;
+            }
+            mIsInitialized = true;
             OnInitialized(this, EventArgs.Empty);
             ComponentManager.RaiseItemInitialized(this);
         }
@@ -317,6 +330,30 @@ namespace Autodesk.Windows
             foreach (RibbonItem item in from.ToList())
             {
                 to.Add(item.Clone());
+            }
+        }
+
+        /// <summary>
+        /// Initializes an item that joins a container, as WPF initializes an element that joins a
+        /// parent: an item made in code has not been initialized before.
+        /// </summary>
+        internal void InitializeOnJoining()
+        {
+            // An item the XAML reader is still reading is initialized by its EndInit.
+            if (!mIsInitializing)
+            {
+                EndInit();
+            }
+        }
+
+        internal static void InitializeJoiningItems(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.NewItems != null)
+            {
+                foreach (RibbonItem item in e.NewItems)
+                {
+                    item.InitializeOnJoining();
+                }
             }
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the ribbon library the host application hands the library: the item types the
-// library builds on or names. They only hold their settings; nothing is drawn.
+// library builds on or names. They hold their settings; the ribbon's templates show them.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -87,6 +87,7 @@ namespace Autodesk.Windows
         public RibbonListButton()
         {
             Items = new ObservableCollection<RibbonItem>();
+            Items.CollectionChanged += InitializeJoiningItems;
         }
 
         public ObservableCollection<RibbonItem> Items { get; private set; }
@@ -230,6 +231,7 @@ namespace Autodesk.Windows
         public RibbonMenuItem()
         {
             Items = new ObservableCollection<RibbonItem>();
+            Items.CollectionChanged += InitializeJoiningItems;
         }
 
         public ObservableCollection<RibbonItem> Items { get; private set; }
@@ -357,7 +359,8 @@ namespace Autodesk.Windows
     /// <summary>
     /// An item that shows a native window. Its hooks are those of an HwndHost: BuildWindowCore
     /// makes the window on the parent it is given and DestroyWindowCore takes it down. The
-    /// stand-in ribbon draws no items, so nothing calls them here.
+    /// stand-in ribbon shows such an item by its text and makes no window, so nothing calls them
+    /// here.
     /// </summary>
     public abstract class RibbonHwnd : RibbonItem
     {

@@ -1,5 +1,7 @@
-// Stand-in for the host application's workspaces: an in-memory list, one of which is loaded.
+// Stand-in for the host application's workspaces: an in-memory list that the host fills, one of
+// which is loaded.
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 namespace UiViewModels.Workspaces
@@ -22,7 +24,7 @@ namespace UiViewModels.Workspaces
     {
         private static readonly CuiUpdater sInstance = new CuiUpdater();
 
-        private readonly ObservableCollection<WorkspaceLoaderItem> mWorkspaces = new ObservableCollection<WorkspaceLoaderItem>();
+        private readonly List<WorkspaceLoaderItem> mWorkspaces = new List<WorkspaceLoaderItem>();
         private WorkspaceLoaderItem mLoadedWorkspace;
 
         public static CuiUpdater GetInstance()
@@ -36,11 +38,19 @@ namespace UiViewModels.Workspaces
         public event EventHandler<EventArgs> CUIUpdated;
 
         /// <summary>
-        /// The host's workspaces; this list itself, so workspaces added to it are the host's.
+        /// The host's side: adds a workspace to the host's workspaces.
+        /// </summary>
+        public void AddWorkspace(WorkspaceLoaderItem workspace)
+        {
+            mWorkspaces.Add(workspace);
+        }
+
+        /// <summary>
+        /// A new list of the host's workspaces on each call; what a caller does to it stays its own.
         /// </summary>
         public ObservableCollection<WorkspaceLoaderItem> GetWorkspaces()
         {
-            return mWorkspaces;
+            return new ObservableCollection<WorkspaceLoaderItem>(mWorkspaces);
         }
 
         /// <summary>
