@@ -164,7 +164,7 @@ namespace WPFCustomControls
             }
             else if (Key.Escape == e.Key)
             {
-                this.mTextBox.Text = this.PreviousText;
+                this.mTextBox.SetCurrentValue(TextBox.TextProperty, this.PreviousText);
                 this.mTextBox.SelectAll();
             }
         }
@@ -219,7 +219,7 @@ namespace WPFCustomControls
 
         protected virtual void RevertToPreviousValue()
         {
-            this.mTextBox.Text = this.PreviousText;
+            this.mTextBox.SetCurrentValue(TextBox.TextProperty, this.PreviousText);
         }
 
         private bool CalculateRelativeChange(string aVal)

@@ -424,10 +424,10 @@ namespace WPFCustomControls.Customization
             Uri uiPath = new Uri(PathSDK.GetUiThemePath(), UriKind.Absolute);
             String operative = uiPath.ToString();
             String comparand = originalUri.ToString();
-            // Path.GetPathRoot on the URI strings compares roots; different roots cannot be made
+            // The roots of the two local paths are compared; different roots cannot be made
             // relative and the original URI is returned.
             if (false == String.IsNullOrEmpty(operative) && false == String.IsNullOrEmpty(comparand)
-                && Path.GetPathRoot(originalUri.ToString()) == Path.GetPathRoot(uiPath.ToString()))
+                && Path.GetPathRoot(originalUri.LocalPath) == Path.GetPathRoot(uiPath.LocalPath))
             {
                 return uiPath.MakeRelativeUri(originalUri);
             }
