@@ -72,10 +72,20 @@ namespace RibbonHost
             RibbonItem print = ribbon.Tabs.SelectMany(tab => tab.Panels).SelectMany(panel => panel.Source.Items).FirstOrDefault(item => item.Id == "ExamplePrint");
             if (print != null)
             {
-                ContextViewModel conditions = new ContextViewModel("Print enabled", print, RibbonItem.IsEnabledPropertyName, null, ribbon.ReverseBindingStorage);
-                GroupBox conditionsBox = new GroupBox() { Header = conditions.PropertyLabel, Content = new ContextView() { ViewModel = conditions } };
+                string label = "Print enabled";
+                ContextView conditionsView = new ContextView();
+                GroupBox conditionsBox = new GroupBox() { Header = label, Content = conditionsView };
                 DockPanel.SetDock(conditionsBox, Dock.Right);
                 content.Children.Add(conditionsBox);
+                // The ribbon's class handler for Loaded has put the saved bindings back by now, so
+                // a saved condition is shown and edited rather than replaced by an empty one.
+                ribbon.Loaded += delegate
+                {
+                    ReverseBinding saved = ribbon.ReverseBindingStorage.FetchBinding(print, RibbonItem.IsEnabledPropertyName);
+                    conditionsView.ViewModel = saved == null
+                        ? new ContextViewModel(label, print, RibbonItem.IsEnabledPropertyName, null, ribbon.ReverseBindingStorage)
+                        : new ContextViewModel(label, saved, ribbon.ReverseBindingStorage);
+                };
             }
             content.Children.Add(editor);
 
