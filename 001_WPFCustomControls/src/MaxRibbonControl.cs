@@ -238,9 +238,8 @@ namespace WPFCustomControls
                 ComponentManager.CommandHandler = sCommandNotifier;
             }
 
-            // This subscription is removed in OnUnloaded but is added only here, in the
-            // constructor. A control that is unloaded and then loaded again stops receiving
-            // MAXScript notifications.
+            // This subscription is removed in OnUnloaded and added again in OnLoaded, so a
+            // control that is unloaded and then loaded again still receives script notifications.
             sCommandNotifier.MaxscriptExecuted += new EventHandler<MaxRibbonItemEventArgs>(this.HandleMaxscriptExecuted);
             // The order matters: the refresh event is raised before HandleInitialized, which is
             // where extension tabs are added and change tracking begins.
@@ -953,6 +952,10 @@ namespace WPFCustomControls
 
             // The map is rebuilt on every load and set to null on unload.
             UidMap = RibbonUtilities.BuildUidMap(this);
+
+            // The constructor subscribed already, so the handler is removed before it is added.
+            sCommandNotifier.MaxscriptExecuted -= new EventHandler<MaxRibbonItemEventArgs>(this.HandleMaxscriptExecuted);
+            sCommandNotifier.MaxscriptExecuted += new EventHandler<MaxRibbonItemEventArgs>(this.HandleMaxscriptExecuted);
 
             // Changes to modify-panel and scene selection invalidate the host, so button states
             // get redrawn.

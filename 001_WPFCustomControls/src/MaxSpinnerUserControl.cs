@@ -188,9 +188,10 @@ namespace WPFCustomControls
         }
 
         /// <summary>
-        /// An absolute number is tried first, using decimal.TryParse with the current culture.
-        /// Failing that, an "r" prefix means a relative change. Null, empty or other text returns
-        /// false, which makes the caller revert.
+        /// An absolute number is tried first, using decimal.TryParse with the current culture; text
+        /// that still shows the value as formatted leaves it unrounded. Failing that, an "r" prefix
+        /// means a relative change. Null, empty or other text returns false, which makes the caller
+        /// revert.
         /// </summary>
         private bool TryText()
         {
@@ -198,7 +199,11 @@ namespace WPFCustomControls
             decimal temp = new decimal();
             if (decimal.TryParse(this.mTextBox.Text, out temp))
             {
-                this.mSpinner.Value = temp;
+                DoublePrecisionFormatter formatter = (DoublePrecisionFormatter)this.FindResource("DoubleConverter");
+                if (this.mTextBox.Text != (string)formatter.Convert(this.mSpinner.Value, typeof(string), null, null))
+                {
+                    this.mSpinner.Value = temp;
+                }
                 status = true;
             }
             else if (!string.IsNullOrEmpty(this.mTextBox.Text))

@@ -65,9 +65,10 @@ namespace WPFCustomControls
                 mMaxscriptCallback = value;
 
                 // Whether the struct declares IsEnabled is queried once per callback change; the
-                // controller check is reset to be queried lazily.
+                // controller check and the refresh script are reset to be built lazily.
                 HasIsEnabledFunctionDeclared = HasProperty(IsEnabledMaxscriptFunctionName, MaxscriptCallback);
                 ClearHasControllerValue();
+                mScriptExecuteValueRefreshed = null;
             }
         }
 
@@ -113,8 +114,7 @@ namespace WPFCustomControls
             {
                 return;
             }
-            // The refresh script is built once and cached; a later change of MaxscriptCallback
-            // does not rebuild it.
+            // The refresh script is built once and cached until MaxscriptCallback changes.
             if (null == mScriptExecuteValueRefreshed)
             {
                 mScriptExecuteValueRefreshed = MaxscriptSDK.AssembleScript(GetValueFormatString, MaxscriptCallback);

@@ -483,15 +483,15 @@ namespace WPFCustomControls
 
         /// <summary>
         /// Changes are coalesced: only the first change schedules a dispatch at Loaded priority,
-        /// and the closure carries that first value. Later changes until it runs send nothing of
-        /// their own.
+        /// and it pushes the value current when it runs. Later changes until it runs send nothing
+        /// of their own.
         /// </summary>
         protected override void ExecuteValueChanged(object newValue)
         {
             if( null == PendingValueChangedOperation )
             {
                 PendingValueChangedOperation = Dispatcher.CurrentDispatcher.BeginInvoke( DispatcherPriority.Loaded, 
-                                               new RunValueDelegate( () => { RunValueChangedNow( newValue ); } ) );
+                                               new RunValueDelegate( () => { RunValueChangedNow( Value ); } ) );
             }
         }
 

@@ -303,8 +303,8 @@ namespace WPFCustomControls
         }
 
         /// <summary>
-        /// Names a tab uniquely among the ribbon's other tabs. When built from the title, the base
-        /// name is checked first. A trailing " N" is stripped, so "Tools 2" is numbered again from
+        /// Names a tab uniquely among the ribbon's other tabs. When built from the title, the title
+        /// is checked first. A trailing " N" is stripped, so "Tools 2" is numbered again from
         /// "Tools 1" upward using TabNameFormat. A tab with no name and no title always gets a
         /// numbered name.
         /// </summary>
@@ -326,9 +326,9 @@ namespace WPFCustomControls
             {
                 name = tab.Title;
                 baseName = ExtractBaseTabName(name);
-                // If this check succeeds, the name keeps the full title, which may still include
-                // the " N" suffix.
-                foundUnique = CheckUniqueTabName(ribbon, tab, baseName);
+                // The full title is checked, because it is the name kept when the check succeeds;
+                // it may still include the " N" suffix.
+                foundUnique = CheckUniqueTabName(ribbon, tab, name);
             }
             else
             {
@@ -729,7 +729,7 @@ namespace WPFCustomControls
             String normalizedDestinationFile = System.IO.Path.GetFullPath(destinationFile);
 
             //Keep a copy of the old images
-            String sourceFile = System.IO.Path.GetFullPath(originalImage.AbsolutePath);
+            String sourceFile = System.IO.Path.GetFullPath(originalImage.LocalPath);
             File.Copy(sourceFile, normalizedDestinationFile, true);
             File.Copy(sourceFile, System.IO.Path.Combine(oldFileDirectory, Path.GetFileName(sourceFile)), true);
         }

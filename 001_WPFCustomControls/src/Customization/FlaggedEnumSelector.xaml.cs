@@ -29,7 +29,7 @@ namespace WPFCustomControls.Customization {
             typeof(FlaggedEnumSelector), new FrameworkPropertyMetadata(null, OnEnumValueListChanged));
 
     /// <summary>
-    /// Items stays null until names or a Value are known; ArrangeComboContents fills it only once.
+    /// Items stays null until a Value is known; ArrangeComboContents fills it only once.
     /// </summary>
     public static readonly DependencyProperty ItemsProperty =
       DependencyProperty.Register("Items", typeof(ReadOnlyCollection<EnumSelectionEntry>),
@@ -138,43 +138,48 @@ namespace WPFCustomControls.Customization {
     }
 
     /// <summary>
-    /// Setting EnumValueList before Value leaves EnumType null, and Enum.GetNames would then throw,
-    /// so Value should be bound first.
+    /// The names pair with the enum's members, so a list set before Value waits for it and is
+    /// read when the entries are first built.
     /// </summary>
     private void SetComboContents() {
-      if (EnumValueList != null) {
+      if (EnumValueList != null && Value != null) {
         GenerateAvailableValues(EnumValueList.Split(','));
         Items = new ReadOnlyCollection<EnumSelectionEntry>(AvailableValues);
       }
       ArrangeComboContents();
+      if (Items != null) {
+        AdjustComboTitle();
+      }
     }
 
     /// <summary>
-    /// Items is built only while null, so a later Value change does not re-tick the entries; they
-    /// follow Value only through their own IsCheckedChanged.
+    /// Items is built only while null; after that a Value change re-ticks the entries.
     /// </summary>
     private void ArrangeComboContents() {
       if (Value != null) {
         EnumType = Value.GetType();
       }
-      if (Items == null) {
+      if (Items == null && Value != null) {
         var values = AvailableValues;
         if (values != null) {
           SetupValues(values);
           Items = new ReadOnlyCollection<EnumSelectionEntry>(values);
         }
+      } else if (Value != null) {
+        SetupValues(AvailableValues);
       }
     }
 
     /// <summary>
-    /// Each entry is hooked to EnumChanged here, so entries created from EnumValueList and never
-    /// passed through here do not update Value when ticked.
+    /// Ticks each entry from Value and hooks it to EnumChanged once; an entry is unhooked while it
+    /// is ticked, so ticking from Value does not write Value back.
     /// </summary>
     private void SetupValues(EnumSelectionEntry[] values) {
         // A value with no named flags, such as the zero member, yields no matching names and
         // leaves every entry unticked.
         var items = Value.ToString().Split(CommaSeparatorForEnumValues, StringSplitOptions.RemoveEmptyEntries);
         foreach (var entry in values) {
+            entry.IsCheckedChanged -= EnumChanged;
             entry.IsChecked = items.Contains(entry.EnumRootValue);
             entry.IsCheckedChanged += EnumChanged;
         }
@@ -255,11 +260,11 @@ namespace WPFCustomControls.Customization {
     }
 
     /// <summary>
-    /// The resource is looked up by the enum's full type name and throws if it is missing or
-    /// EnumType is still null.
+    /// The names come from EnumValueList when it is set, else from the resource looked up by the
+    /// enum's full type name, which throws if it is missing or EnumType is still null.
     /// </summary>
     private void GenerateAvailableValues() {
-      var text = (string)FindResource(GetLookupKey());
+      var text = EnumValueList ?? (string)FindResource(GetLookupKey());
       var values = text.Split(',');
       GenerateAvailableValues(values);
     }
@@ -302,7 +307,7 @@ namespace WPFCustomControls.Customization {
     }
 
     /// <summary>
-    /// Built lazily from resources on first read; every caller here therefore needs EnumType set
+    /// Built lazily from the names on first read; every caller here therefore needs EnumType set
     /// first.
     /// </summary>
     private EnumSelectionEntry[] AvailableValues {

@@ -207,11 +207,12 @@ namespace WPFCustomControls.Customization
         public static readonly String XmlnsAndColon = "xmlns:";
 
         /// <summary>
-        /// Each call adds to GlobalPrefixes with Dictionary.Add, so it may run only once per
-        /// writer: a second export on the same instance would throw on the duplicate namespace.
+        /// Runs once per document, so the prefixes declared on an earlier document are cleared
+        /// first: AddToGlobalNamespace adds with Dictionary.Add, which throws on a duplicate.
         /// </summary>
         private void AddGlobalNamespaces()
         {
+            GlobalPrefixes.Clear();
             AddToGlobalNamespace(XamlPrefix, XamlNamespace);
             AddToGlobalNamespace(ContextQueriesPrefix, GetNodeNamespace(typeof(ContextQueries.ContextQuery)));
             AddToGlobalNamespace(AdWindowsQueriesPrefix, GetNodeNamespace(typeof(Autodesk.Windows.RibbonControl)));

@@ -96,6 +96,12 @@ namespace WPFCustomControls.Customization.ViewModel
                 ContextQuery matchedQuery = MultiContextQuery.Queries.FirstOrDefault(current => current.InternalName == entry.Query.InternalName);
                 if (matchedQuery != null)
                 {
+                    // An entry still active for another instance is turned off first, so its
+                    // refresh handler moves to the stored instance when it is turned on below.
+                    if (entry.Query != matchedQuery)
+                    {
+                        entry.Active = false;
+                    }
                     entry.Query = matchedQuery;
                     // Setting Active fires HandleEntryActiveChanged. The query is already
                     // contained, so it is not added again.
