@@ -80,7 +80,7 @@ namespace WPFCustomControls
                 // The first frame is decoded and frozen so it can be shared across threads and is
                 // not tied to the file.
                 resultingSource = BitmapDecoder.Create(new Uri(potentialIconFile, UriKind.Absolute),
-                                                       BitmapCreateOptions.None, BitmapCacheOption.Default).Frames[0];
+                                                       BitmapCreateOptions.None, BitmapCacheOption.OnLoad).Frames[0];
                 resultingSource.Freeze();
             }
             return resultingSource;

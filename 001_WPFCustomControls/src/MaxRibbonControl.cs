@@ -626,9 +626,12 @@ namespace WPFCustomControls
             try
             {
                 XmlReaderSettings settings = new XmlReaderSettings { CloseInput = true };
-                // CloseInput releases the file handle once loading ends. If loading fails, the
-                // dictionary stays null and tooltip setup is skipped.
-                ToolTipDictionary = (ResourceDictionary)XamlReader.Load(XmlReader.Create(TooltipDictionaryUri.AbsoluteUri, settings));
+                // Disposing the reader releases the file handle once loading ends. If loading
+                // fails, the dictionary stays null and tooltip setup is skipped.
+                using (XmlReader reader = XmlReader.Create(TooltipDictionaryUri.AbsoluteUri, settings))
+                {
+                    ToolTipDictionary = (ResourceDictionary)XamlReader.Load(reader);
+                }
             }
             catch (Exception)
             {

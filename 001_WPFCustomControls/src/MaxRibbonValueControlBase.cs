@@ -165,17 +165,21 @@ namespace WPFCustomControls
         }
 
         /// <summary>
-        /// The same cleanup runs whether disposing or finalizing. The list is emptied, so later
-        /// calls find nothing to destroy.
+        /// The native windows are destroyed only when disposing, on the thread that made them;
+        /// the finalizer thread leaves them. The list is emptied, so later calls find nothing to
+        /// destroy.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
-            // release all hosted native controls
-            foreach (var control in mNativeControlList)
+            if (disposing)
             {
-                control.DestroyControl();
+                // release all hosted native controls
+                foreach (var control in mNativeControlList)
+                {
+                    control.DestroyControl();
+                }
+                mNativeControlList.Clear();
             }
-            mNativeControlList.Clear();
         }
 
         protected IEnumerable<MaxNativeControl> NativeControlList

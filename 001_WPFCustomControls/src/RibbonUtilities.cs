@@ -241,8 +241,8 @@ namespace WPFCustomControls
             }
 
             // The first frame is decoded and frozen so the image can be shared across threads and
-            // does not change afterward.
-            BitmapFrame bitmap = BitmapDecoder.Create(fieldValue, BitmapCreateOptions.None, BitmapCacheOption.Default).Frames[0];
+            // does not change afterward; it is read whole at once, so the file is not kept open.
+            BitmapFrame bitmap = BitmapDecoder.Create(fieldValue, BitmapCreateOptions.None, BitmapCacheOption.OnLoad).Frames[0];
             bitmap.Freeze();
 
             return bitmap;

@@ -67,7 +67,8 @@ namespace WPFCustomControls
 		{
 			get
 			{
-				return 1;
+				// With no element shown there is no child to hand out.
+				return AdornerElement != null ? 1 : 0;
 			}
 		}
 

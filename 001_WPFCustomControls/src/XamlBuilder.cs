@@ -33,8 +33,10 @@ namespace WPFCustomControls
             var settings = new XmlReaderSettings();
             settings.CloseInput = true;
             // The base URI lets relative references inside the XAML resolve against the theme
-            // folder; CloseInput makes disposing the reader also close the file stream.
-            using ( var reader = XmlReader.Create(File.Open(aFilePath, FileMode.Open, FileAccess.Read, FileShare.Read), settings, new Uri(baseUriPath, UriKind.Absolute).ToString()) )
+            // folder; CloseInput makes disposing the reader also close the file stream. It is made
+            // before the file is opened, so a bad base path leaves no stream open.
+            string baseUri = new Uri(baseUriPath, UriKind.Absolute).ToString();
+            using ( var reader = XmlReader.Create(File.Open(aFilePath, FileMode.Open, FileAccess.Read, FileShare.Read), settings, baseUri) )
             {
                 try
                 {

@@ -46,9 +46,9 @@ namespace WPFCustomControls.Customization
 
                 InitializeRibbonControl(aControl);
 
-                // A relative path has no directory part to create, so only rooted paths get their
-                // folder made first.
-                if (Path.IsPathRooted(aOutputPath))
+                // A bare file name has no directory part to create, so only a path with one gets
+                // its folder made first.
+                if (false == String.IsNullOrEmpty(Path.GetDirectoryName(aOutputPath)))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(aOutputPath));
                 }
@@ -80,7 +80,7 @@ namespace WPFCustomControls.Customization
         internal void ExportResourceDictionary(ResourceDictionary root, MaxRibbonControl ribbon,
                                        string outputPath)
         {
-            if (Path.IsPathRooted(outputPath))
+            if (false == String.IsNullOrEmpty(Path.GetDirectoryName(outputPath)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(outputPath));
             }

@@ -42,8 +42,8 @@ namespace WPFCustomControls.RibbonCustomControls
             // Toggling is the signal; bound to UpdateWorkspacesSignal, it replaces Items, so the
             // current item is captured first.
             this.UpdateSourceSignal = !this.UpdateSourceSignal;
-            // A null current workspace is added to the list as a null entry when Items lacks it.
-            if (!this.Items.Contains(mCurrentWorkspace))
+            // With no current workspace there is nothing to add.
+            if (mCurrentWorkspace != null && !this.Items.Contains(mCurrentWorkspace))
             {
                 // the user has saved an 'untitled' workspace, so allow it to be added to the dropdown
                 this.Items.Add(mCurrentWorkspace);

@@ -772,7 +772,7 @@ namespace WPFCustomControls.Customization.ViewModel
             return null;
          }
 
-         var bitmapDecoder = BitmapDecoder.Create(new Uri(filePath, UriKind.Absolute), BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.None);
+         var bitmapDecoder = BitmapDecoder.Create(new Uri(filePath, UriKind.Absolute), BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
          // Only the first frame is frozen, and it is the only frame used by the callers.
          bitmapDecoder.Frames[0].Freeze();
          return bitmapDecoder.Frames;
@@ -786,7 +786,7 @@ namespace WPFCustomControls.Customization.ViewModel
             return null;
          }
 
-         var bitmapDecoder = BitmapDecoder.Create(new Uri(filePath, UriKind.Absolute), BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.None);
+         var bitmapDecoder = BitmapDecoder.Create(new Uri(filePath, UriKind.Absolute), BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
          bitmapDecoder.Frames[0].Freeze();
          return bitmapDecoder.Frames;
       }
