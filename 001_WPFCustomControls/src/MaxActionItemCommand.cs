@@ -66,8 +66,7 @@ namespace WPFCustomControls
             // if just one exists, the other size stays null.
             if( null == commandItem.Image && null == commandItem.LargeImage )
             {
-                ImageSource resolved_image = maxCommand.ActionItem.Image;
-                commandItem.Image = resolved_image;
+                commandItem.Image = maxCommand.ActionItem.Image;
                 commandItem.LargeImage = maxCommand.ActionItem.Image;
             }
         }
@@ -92,14 +91,14 @@ namespace WPFCustomControls
             {
                 return;
             }
-            var synchonizer = new MaxActionItemHostEventListener();
-            item.HostEvent += new EventHandler<Autodesk.Internal.Windows.HostEventArgs>(synchonizer.SynchronizeActionStates);
+            var synchronizer = new MaxActionItemHostEventListener();
+            item.HostEvent += new EventHandler<Autodesk.Internal.Windows.HostEventArgs>(synchronizer.SynchronizeActionStates);
             // Every synchronized item is made checkable so the action's checked state can be
             // shown.
             item.IsCheckable = true;
             // The first sync bypasses the static caches so a new item reflects the action's
             // current state.
-            synchonizer.SynchronizeWithoutCache(item);
+            synchronizer.SynchronizeWithoutCache(item);
         }
         private bool mIsMaxCommandEnabled = true;
 

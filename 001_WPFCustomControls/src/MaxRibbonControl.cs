@@ -220,7 +220,7 @@ namespace WPFCustomControls
         #endregion // Class Methods
 
         #region Constructors
-        List<MaxNotificationListener> mNotificatonListenerList = new List<MaxNotificationListener>();
+        List<MaxNotificationListener> mNotificationListenerList = new List<MaxNotificationListener>();
 
         /// <summary>
         /// Default Constructor
@@ -964,11 +964,11 @@ namespace WPFCustomControls
             // get redrawn.
             var buttonEnabledListener = new MaxNotificationListener(MaxNotificationCodes.ModifyPanelSelectionChanged);
             buttonEnabledListener.NotificationRaised += this.HandleNotificationRaised;
-            mNotificatonListenerList.Add(buttonEnabledListener);
+            mNotificationListenerList.Add(buttonEnabledListener);
 
             buttonEnabledListener = new MaxNotificationListener(MaxNotificationCodes.SceneSelectionChanged);
             buttonEnabledListener.NotificationRaised += this.HandleNotificationRaised;
-            mNotificatonListenerList.Add(buttonEnabledListener);
+            mNotificationListenerList.Add(buttonEnabledListener);
 
             this.ContextMenuOpened += HandleContextMenuOpened;
 
@@ -1040,14 +1040,14 @@ namespace WPFCustomControls
 
             this.ContextMenuOpened -= HandleContextMenuOpened;
 
-            foreach (MaxNotificationListener buttonEnabledListener in mNotificatonListenerList)
+            foreach (MaxNotificationListener buttonEnabledListener in mNotificationListenerList)
             {
                 buttonEnabledListener.NotificationRaised -= this.HandleNotificationRaised;
                 // Listeners are disposed and the list is cleared, so the next load starts without
                 // any leftover listeners.
                 buttonEnabledListener.Dispose();
             }
-            mNotificatonListenerList.Clear();
+            mNotificationListenerList.Clear();
 
             DependencyPropertyDescriptor dependencyPropertyDescriptor = DependencyPropertyDescriptor.FromProperty(
                     RibbonControl.ActiveTabProperty,

@@ -435,7 +435,7 @@ namespace WPFCustomControls
             while (dot_scanning)
             {
                 // is the scaled number an integer value?
-                if (scale_int == 0 || multiplier / (decimal)scale_int != 1)
+                if (scale_int == 0 || multiplier / scale_int != 1)
                 {
                     // no, let's shaking its branches to search for digits to our right.
                     sig_dig++;

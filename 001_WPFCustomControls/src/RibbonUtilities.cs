@@ -515,10 +515,10 @@ namespace WPFCustomControls
             if (commandItem == null)
                 return;
 
-            var actionItemHanlder = commandItem.CommandHandler as MaxActionItemCommand;
-            if (actionItemHanlder != null)
+            var actionItemHandler = commandItem.CommandHandler as MaxActionItemCommand;
+            if (actionItemHandler != null)
             {
-                commandItem.Id = ProduceUniqueActionId(actionItemHanlder.ActionItem);
+                commandItem.Id = ProduceUniqueActionId(actionItemHandler.ActionItem);
                 return;
             }
 
@@ -635,7 +635,7 @@ namespace WPFCustomControls
         {
             Visitor visitor = (item) =>
             {
-                ForceIconAssigment(item);
+                ForceIconAssignment(item);
 
                 return null;
             };
@@ -644,7 +644,7 @@ namespace WPFCustomControls
         }
 
 
-        private static void ForceIconAssigment(Object item)
+        private static void ForceIconAssignment(Object item)
         {
             var commandItem = item as RibbonCommandItem;
             if (commandItem == null)

@@ -12,8 +12,8 @@ namespace WPFCustomControls.Converters {
     public class NAndMultiConverter : MarkupExtension, IMultiValueConverter {
 
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture) {
-          foreach (var value1 in values) {
-            if (value1 == DependencyProperty.UnsetValue) {
+          foreach (var value in values) {
+            if (value == DependencyProperty.UnsetValue) {
               return DependencyProperty.UnsetValue;
             }
           }

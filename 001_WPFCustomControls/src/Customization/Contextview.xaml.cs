@@ -279,8 +279,7 @@ namespace WPFCustomControls.Customization
                 // The template resource key is the item's ToString, e.g. the enum name. A missing
                 // resource throws, and a null item throws before the lookup.
                 FrameworkElement element = (FrameworkElement)container;
-                DataTemplate template = (DataTemplate)element.FindResource(item.ToString());
-                return template;
+                return (DataTemplate)element.FindResource(item.ToString());
             }
         }
 

@@ -160,11 +160,11 @@ namespace WPFCustomControls.Customization
             // one binding exists; an empty dictionary is never written.
             if (0 < CurrentRibbonControl.ReverseBindingStorage.Bindings.Count)
             {
-                XmlNode renameme = Document.CreateElement(CurrentRibbonControl.GetType().Name + ".Resources", GetNodeNamespace(CurrentRibbonControl.GetType()));
-                root.AppendChild(renameme);
+                XmlNode resourcesNode = Document.CreateElement(CurrentRibbonControl.GetType().Name + ".Resources", GetNodeNamespace(CurrentRibbonControl.GetType()));
+                root.AppendChild(resourcesNode);
 
                 XmlNode bindingResourceDictionary = ConstructBindingsDictionary(CurrentRibbonControl.ReverseBindingStorage.Bindings);
-                renameme.AppendChild(bindingResourceDictionary);
+                resourcesNode.AppendChild(bindingResourceDictionary);
             }
         }
 
