@@ -3,7 +3,6 @@ using System.Windows;
 using System.Xml.Serialization;
 using Autodesk.Internal.Windows;
 using Autodesk.Windows;
-using ManagedServices;
 
 
 namespace WPFCustomControls
@@ -53,24 +52,11 @@ namespace WPFCustomControls
         /// <param name="e">The host event containing information about the type of event and additional event data.</param>
         private void HandleHostEvent(object sender, HostEventArgs e)
         {
-            // Only MaxHostEventArgs carry an event type, so any other host event is ignored.
-            MaxHostEventArgs maxEAs = e as MaxHostEventArgs;
-            if (maxEAs == null)
-            {
-                return;
-            }
-
-            // With a null or empty callback no script runs and the label keeps whatever Text it
-            // already has.
-            if (maxEAs.EventType == MaxHostEventArgs.MaxHostEventType.GET_PROPERTY && !string.IsNullOrEmpty(TextMaxscriptCallback))
-            {
-                //Get from maxscript
-                string newText = MaxscriptSDK.ExecuteStringMaxscriptQuery(TextMaxscriptCallback);
-                // A null query result leaves the previous Text in place, while an empty string
-                // clears it.
-                if(newText != null)
-                    Text = newText;
-            }
+            // Other host events, a null or empty callback and a null query result leave the
+            // previous Text in place, while an empty string clears it.
+            string newText = MaxHostEventArgs.QueryPropertyCallback(e, TextMaxscriptCallback);
+            if(newText != null)
+                Text = newText;
         }
 
         /// <summary>
